@@ -25,7 +25,7 @@ namespace Dallerex.CeDb
 
 		public void Clear()
 		{
-			m_data.Initialize();
+			System.Array.Clear(m_data, 0, m_data.Length);
 		}
 
 		public CeDbValidFlags Flags
@@ -46,7 +46,7 @@ namespace Dallerex.CeDb
 		{
 			get
 			{
-				string str = System.BitConverter.ToString(m_data, 4, 64);
+				string str = System.Text.Encoding.Unicode.GetString(m_data, 4, 64);
 				char[] trimChars = { '\0',' ' };
 				return str.Trim(trimChars);
 			}

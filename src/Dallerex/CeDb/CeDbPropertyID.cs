@@ -23,11 +23,11 @@ namespace Dallerex.CeDb
 		}
 		
 		/// <summary>
-		/// Only bits 16 to 27 are kept.
+		/// The id is the high 16 bits.
 		/// </summary>
 		public static ushort GetId (uint propid)
 		{
-			return (ushort)((propid & 0x0fff0000) >> 16);
+			return (ushort)((propid & 0xffff0000) >> 16);
 		}
 	}
 }

@@ -92,6 +92,7 @@ namespace Dallerex.CeDb
 					CeDbProperty prop = new CeDbProperty (recBuffer, i * 16);
 					m_arrProp.Add (prop);
 				}
+				CeDbApi.LocalFree (hRecordBuffer);
 			}
 		}
 		

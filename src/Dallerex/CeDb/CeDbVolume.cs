@@ -41,8 +41,7 @@ namespace Dallerex.CeDb
 
         public void UseSystem()
         {
-            // Unmount leaves m_bMount set, so it is cleared here to stop a later Unmount from
-            // releasing the system volume.
+            // The system volume is not mounted, so a later Unmount leaves it alone.
             Unmount();           
             m_ceguid = CEGUID.SystemGuid();
             m_bMount = false;
@@ -60,9 +59,10 @@ namespace Dallerex.CeDb
 
         public void Unmount()
         {
-            // Does nothing unless Mount succeeded; the mounted flag is not cleared here.
+            // Does nothing unless Mount succeeded.
             if (m_bMount)
                 CeDbApi.CeUnmountDBVol(ref m_ceguid);
+            m_bMount = false;
         }
 
         public CEGUID CeGuid 
