@@ -12,6 +12,7 @@ namespace CEDB
 	public class AddContactForm : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.MainMenu mainMenu1;
+		private System.Windows.Forms.MenuItem mnuOK;
 		private System.Windows.Forms.Label lblLast;
 		private System.Windows.Forms.TextBox txtLast;
 		private System.Windows.Forms.Label lblFirst;
@@ -84,6 +85,7 @@ namespace CEDB
 		{
 			this.components = new System.ComponentModel.Container();
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
+			this.mnuOK = new System.Windows.Forms.MenuItem();
 			this.Menu = this.mainMenu1;
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
 			this.Text = "AddContactForm";
@@ -96,6 +98,15 @@ namespace CEDB
 			this.txtCompany = new System.Windows.Forms.TextBox();
 			this.toolBar1 = new System.Windows.Forms.ToolBar();
 			this.sip = new Microsoft.WindowsCE.Forms.InputPanel();
+			//
+			// mainMenu1
+			//
+			this.mainMenu1.MenuItems.Add(this.mnuOK);
+			//
+			// mnuOK
+			//
+			this.mnuOK.Text = "OK";
+			this.mnuOK.Click += new System.EventHandler(this.mnuOK_Click);
 			//
 			// lblLast
 			//
@@ -170,6 +181,11 @@ namespace CEDB
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+		}
+
+		private void mnuOK_Click(object sender, System.EventArgs e)
+		{
+			DialogResult = DialogResult.OK;
 		}
 
 		/// <summary>

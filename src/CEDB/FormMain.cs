@@ -39,11 +39,13 @@ namespace CEDB
 
 			// Set after InitializeComponent so the list uses the form's font.
 			listCont.Font = this.Font;
+			m_volume.UseSystem();
+			m_table = new CeDbTable(m_volume, "Contacts Database");
 		}
 
 		/// <summary>
-		/// Rebuilds the list from the database and replaces m_table each time; the edit, new and
-		/// delete handlers open m_table, which is null until the first load.
+		/// Rebuilds the list from the database; the edit, new and delete handlers open m_table,
+		/// which the constructor sets up.
 		/// </summary>
 		private void LoadList()
 		{
@@ -52,8 +54,6 @@ namespace CEDB
 			Cursor cursor = Cursor.Current;
 			Cursor.Current = Cursors.WaitCursor;
 			listCont.Items.Clear();
-			m_volume.UseSystem();
-			m_table = new CeDbTable(m_volume, "Contacts Database");
 			// With AutoIncrement each Read moves to the next record; propid picks the order they
 			// come in.
 			CeDbRecordSet recset = m_table.Open(CeDbOpenFlags.AutoIncrement, 0x4013001Fu);
