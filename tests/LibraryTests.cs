@@ -13,7 +13,6 @@ namespace CEDB.Tests
 	{
 		const uint idName = 0x0001001F;
 		const uint idAge = 0x00020003;
-		const uint idPhoto = 0x00030041;
 		string m_strDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
 		public LibraryTests()
