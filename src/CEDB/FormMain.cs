@@ -111,6 +111,7 @@ namespace CEDB
 				recset.Update(contact.Record);
 				recset.Close();
 			}
+			frmContact.Dispose();
 		}
 
 		private void mnuNew_Click(object sender, System.EventArgs e)
@@ -129,6 +130,7 @@ namespace CEDB
 				// Reloads so the new record appears as read back from the database.
 				LoadList();
 			}
+			frmContact.Dispose();
 		}
 
 		private void mnuDelete_Click(object sender, System.EventArgs e)

@@ -51,6 +51,8 @@ namespace Dallerex.CeDb
         {
             // The identifier is written in place, so a failed mount leaves IsMounted false and
             // raises no error.
+            // A volume mounted before is unmounted first.
+            Unmount();
             if (CeDbApi.CeMountDBVol(ref m_ceguid, strFileName, flags))
             {
                 m_bMount = true; 
