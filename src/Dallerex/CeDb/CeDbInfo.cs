@@ -32,8 +32,7 @@ namespace Dallerex.CeDb
 		{
 			get
 			{
-				uint flags = System.BitConverter.ToUInt32(m_data, 0);
-				return (CeDbValidFlags)flags;
+				return (CeDbValidFlags)System.BitConverter.ToUInt32(m_data, 0);
 			}
 			set
 			{
@@ -68,8 +67,7 @@ namespace Dallerex.CeDb
 		{
 			get
 			{
-				int type = System.BitConverter.ToInt32(m_data, 68);
-				return type;
+				return System.BitConverter.ToInt32(m_data, 68);
 			}
 			set
 			{

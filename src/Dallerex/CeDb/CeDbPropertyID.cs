@@ -19,7 +19,7 @@ namespace Dallerex.CeDb
 		
 		public static CeDbType GetCeDbType (uint propid)
 		{
-			return (CeDbType)(ushort)(propid & 0xffff);
+			return (CeDbType)(propid & 0xffff);
 		}
 		
 		/// <summary>

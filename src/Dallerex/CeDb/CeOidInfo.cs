@@ -8,7 +8,7 @@ namespace Dallerex.CeDb
         /// <summary>
         /// The buffer is passed whole to CeOidGetInfoEx, which fills it for the given object id.
         /// </summary>
-        private byte[] m_data = new byte[(512)+32];
+        private byte[] m_data = new byte[512 + 32];
 
         public CeOidInfo(CEGUID ceguid, int oid)
         {
