@@ -39,7 +39,7 @@ namespace Dallerex.CeDb
 		public int Write (System.IntPtr hDbase, int oid)
 		{
 			int iProp = 0;
-			int i;
+			int cbProp;
 			int cbSize = 0;
 			int cbData = 0;
 			byte[] data = null;
@@ -55,10 +55,10 @@ namespace Dallerex.CeDb
 			
 			iProp = 0;
 			foreach ( CeDbProperty prop in m_arrProp.Values ) {
-				i = prop.DataSize;
+				cbProp = prop.DataSize;
 				System.Buffer.BlockCopy (prop.GetPropBytes(), 0, data, iProp * 16, 16);
-				if (i > 0) {
-					System.Buffer.BlockCopy (prop.GetDataBytes () , 0, data, cbData, i);
+				if (cbProp > 0) {
+					System.Buffer.BlockCopy (prop.GetDataBytes () , 0, data, cbData, cbProp);
 					// Strings keep the data offset at header byte 8, other types at byte 12;
 					// CeDbProperty reads them back the same way.
 					if (CeDbPropertyID.GetCeDbType (prop.PropID) == CeDbType.String) {
@@ -67,7 +67,7 @@ namespace Dallerex.CeDb
 					else {
 						System.Buffer.BlockCopy (System.BitConverter.GetBytes (cbData) , 0, data, iProp * 16 + sizeof (int) * 3, sizeof (int));
 					}
-					cbData = AddOffset (cbData , i);
+					cbData = AddOffset (cbData , cbProp);
 				}
 				iProp++;
 			}
