@@ -49,7 +49,6 @@ namespace CEDB
 		/// </summary>
 		private void LoadList()
 		{
-			bool fContinue = true;
 			int oid = 0;
 			Cursor cursor = Cursor.Current;
 			Cursor.Current = Cursors.WaitCursor;
@@ -69,8 +68,7 @@ namespace CEDB
 					ContactItem item = new ContactItem(record);
 					listCont.Items.Add(item);
 				}
-				fContinue = oid != 0;
-			} while (fContinue);
+			} while (oid != 0);
 			recset.Close();
 			listCont.EndUpdate();
 			// Restores the cursor saved on entry.
