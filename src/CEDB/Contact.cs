@@ -16,7 +16,7 @@ namespace CEDB
         /// </summary>
         private const uint idFirstName = 0x3A06001F;
         private const uint idCompany = 0x3A16001F;
-        private const uint idDisplay = 0x4013001F;
+        internal const uint idDisplay = 0x4013001F;
 
         // the actual record that wraps the properties
         private CeDbRecord m_record;

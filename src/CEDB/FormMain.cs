@@ -55,7 +55,7 @@ namespace CEDB
 			listCont.Items.Clear();
 			// With AutoIncrement each Read moves to the next record; propid picks the order they
 			// come in.
-			CeDbRecordSet recset = m_table.Open(CeDbOpenFlags.AutoIncrement, 0x4013001Fu);
+			CeDbRecordSet recset = m_table.Open(CeDbOpenFlags.AutoIncrement, Contact.idDisplay);
 			listCont.BeginUpdate();
 			// Reading stops at the first record whose Id is 0, which marks the end; an empty table
 			// adds nothing.
